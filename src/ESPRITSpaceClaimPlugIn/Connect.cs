@@ -226,15 +226,27 @@ namespace ESPRITSpaceClaimPlugIn
             this.espritApplication.ToolBars.Remove(Resources.SpaceClaimToolBarTitleText);
 
             // release all com objects
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this.spaceclaimToolBar);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this.spaceclaimToolBar))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.spaceclaimToolBar);
+            }
+
             // Each COM reference is released and then cleared, so nothing later in this instance
             // can use a released object.
             this.spaceclaimToolBar = null;
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this.espritAddIn);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this.espritAddIn))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.espritAddIn);
+            }
+
             this.espritAddIn = null;
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this.espritApplication);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this.espritApplication))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.espritApplication);
+            }
+
             this.espritApplication = null;
         }
 
