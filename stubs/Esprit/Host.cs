@@ -127,7 +127,7 @@ namespace EspritHost
 
         public object AddButton(int Style, int UserId, string Caption, string Description, string ToolTip, string HelpText)
         {
-            HostButton button = new HostButton { Name = Caption, UserId = UserId, ToolTip = ToolTip };
+            HostButton button = new HostButton { Name = Caption, UserId = UserId };
             this.Buttons.Add(button);
             return button;
         }
@@ -138,8 +138,6 @@ namespace EspritHost
         public string Name { get; set; }
 
         public int UserId { get; set; }
-
-        public string ToolTip { get; set; }
 
         public int Style { get; set; }
     }

@@ -18,6 +18,15 @@ namespace SpaceClaimAddInBridge
 
     public class AddInBridge : MarshalByRefObject
     {
+        /// <summary>
+        /// Reports the domain the bridge is created in, and that domain's unloading.
+        /// </summary>
+        public AddInBridge()
+        {
+            Console.WriteLine("Modeller bridge: running in AppDomain '{0}'", AppDomain.CurrentDomain.FriendlyName);
+            AppDomain.CurrentDomain.DomainUnload += (sender, args) => Console.WriteLine("Modeller bridge: AppDomain unloaded");
+        }
+
         private static string SessionFolder
         {
             get { return Environment.GetEnvironmentVariable("SPACECLAIM_SESSION"); }
@@ -46,8 +55,6 @@ namespace SpaceClaimAddInBridge
                 Directory.CreateDirectory(SessionFolder);
             }
 
-            Console.WriteLine("Modeller bridge: running in AppDomain '{0}'", AppDomain.CurrentDomain.FriendlyName);
-            AppDomain.CurrentDomain.DomainUnload += (sender, args) => Console.WriteLine("Modeller bridge: AppDomain unloaded");
             return Directory.Exists(SessionFolder);
         }
 
