@@ -179,54 +179,57 @@ namespace ESPRITSpaceClaimPlugIn
         /// <param name="custom">A SafeArray of VARIANTs. The VARIANTs are defined by the disconncet mode</param>
         public void OnDisconnection(ext_DisconnectMode RemoveMode, ref Array custom)
         {
-            // save currently visible tool bar buttons for the next time this is run
-            IList<string> buttonNames = new List<string>();
-            // The toolbar's controls are 1-based as well. This loop uses spaceclaimToolBar without
-            // a null test, so it relies on the toolbar having been found at connect.
-            for (int i = 0; i < this.spaceclaimToolBar.Count; ++i)
+            // save currently visible tool bar buttons for the next time this is run; without the
+            // toolbar no buttons were shown, so the saved settings stay as they are
+            if (this.spaceclaimToolBar != null)
             {
-                Esprit.ToolBarControl tlbCtrl = this.spaceclaimToolBar[i + 1];
-                buttonNames.Add(tlbCtrl.Name);
-            }
+                IList<string> buttonNames = new List<string>();
+                // The toolbar's controls are 1-based as well.
+                for (int i = 0; i < this.spaceclaimToolBar.Count; ++i)
+                {
+                    Esprit.ToolBarControl tlbCtrl = this.spaceclaimToolBar[i + 1];
+                    buttonNames.Add(tlbCtrl.Name);
+                }
 
-            // A button counts as visible when its Name equals the caption it was created with, so
-            // the Resources strings must stay identical between AddButton and this lookup.
-            if (buttonNames.IndexOf(Resources.Import) == -1)
-            {
-                Settings.Default.EnableImportButton = false;
-            }
-            else
-            {
-                Settings.Default.EnableImportButton = true;
-            }
+                // A button counts as visible when its Name equals the caption it was created with,
+                // so the Resources strings must stay identical between AddButton and this lookup.
+                if (buttonNames.IndexOf(Resources.Import) == -1)
+                {
+                    Settings.Default.EnableImportButton = false;
+                }
+                else
+                {
+                    Settings.Default.EnableImportButton = true;
+                }
 
-            if (buttonNames.IndexOf(Resources.Export) == -1)
-            {
-                Settings.Default.EnableExportButton = false;
-            }
-            else
-            {
-                Settings.Default.EnableExportButton = true;
-            }
+                if (buttonNames.IndexOf(Resources.Export) == -1)
+                {
+                    Settings.Default.EnableExportButton = false;
+                }
+                else
+                {
+                    Settings.Default.EnableExportButton = true;
+                }
 
-            if (buttonNames.IndexOf(Resources.ImportReferenceFile) == -1)
-            {
-                Settings.Default.EnableImportReferenceFileButton = false;
-            }
-            else
-            {
-                Settings.Default.EnableImportReferenceFileButton = true;
-            }
+                if (buttonNames.IndexOf(Resources.ImportReferenceFile) == -1)
+                {
+                    Settings.Default.EnableImportReferenceFileButton = false;
+                }
+                else
+                {
+                    Settings.Default.EnableImportReferenceFileButton = true;
+                }
 
-            // Saves the user-scoped settings so that the next OnConnection restores the same
-            // button set.
-            Settings.Default.Save();
+                // Saves the user-scoped settings so that the next OnConnection restores the same
+                // button set.
+                Settings.Default.Save();
+            }
 
             // remove the spaceclaim toolbar
             this.espritApplication.ToolBars.Remove(Resources.SpaceClaimToolBarTitleText);
 
             // release all com objects
-            if (System.Runtime.InteropServices.Marshal.IsComObject(this.spaceclaimToolBar))
+            if (this.spaceclaimToolBar != null && System.Runtime.InteropServices.Marshal.IsComObject(this.spaceclaimToolBar))
             {
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(this.spaceclaimToolBar);
             }
@@ -386,11 +389,12 @@ namespace ESPRITSpaceClaimPlugIn
                     }
 
                     // Merge it into ESPRIT...
+                    bool merge = this.espritApplication.Document != null;
                     try
                     {
                         // With a document open the model is merged into it; with none, the file is
                         // opened as a new document.
-                        if (this.espritApplication.Document != null)
+                        if (merge)
                         {
                             this.espritApplication.Document.MergeFile(path, System.Reflection.Missing.Value);
                         }
@@ -417,9 +421,13 @@ namespace ESPRITSpaceClaimPlugIn
                     }
 
                     this.espritApplication.Document.Windows.ActiveWindow.Fit();
-                    // Clearing FileName stops a later Save from writing back over the deleted temp
-                    // path.
-                    this.espritApplication.Document.FileName = string.Empty;
+                    // Clearing FileName of a document opened from the temp file stops a later Save
+                    // from writing back over the deleted temp path. A merged document keeps its own.
+                    if (!merge)
+                    {
+                        this.espritApplication.Document.FileName = string.Empty;
+                    }
+
                     return true;
                 }
                 catch (Exception ex)
@@ -607,11 +615,10 @@ namespace ESPRITSpaceClaimPlugIn
                             fmt = DefaultESPRITToSpaceClaimFormat;
                         }
 
-                        // Without a saved document name, the base of a fresh temp file name is
-                        // used. For example, "tmp1A2B.tmp" becomes "tmp1A2B" and then
-                        // "tmp1A2B.x_b". GetTempFileName also creates an empty .tmp file that this
-                        // code leaves behind.
-                        string fileName = System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName());
+                        // Without a saved document name, the base of a random file name is
+                        // used. For example, "k3x1a2b4.qzt" becomes "k3x1a2b4" and then
+                        // "k3x1a2b4.x_b".
+                        string fileName = System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetRandomFileName());
                         if (!string.IsNullOrEmpty(espritApplication.Document.FileName))
                         {
                             fileName = System.IO.Path.GetFileNameWithoutExtension(this.espritApplication.Document.FileName);
@@ -634,6 +641,9 @@ namespace ESPRITSpaceClaimPlugIn
                         {
                             throw new ApplicationException(Resources.FailedToLoadFileInSpaceClaim);
                         }
+
+                        // don't keep the temp file created
+                        File.Delete(file);
                     }
                 }
             }

@@ -60,9 +60,11 @@ namespace ESPRITSpaceClaimPlugIn.Tests
             Assert.Equal(string.Empty, this.application.Document.FileName);
             Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), this.design + ".x_b")));
 
-            this.application.Open(this.WriteFile("base.txt", "base\n"));
+            string saved = this.WriteFile("base.txt", "base\n");
+            this.application.Open(saved);
             this.Click(ImportId);
             Assert.Equal("base\ndesign\n", this.application.Document.Model);
+            Assert.Equal(saved, this.application.Document.FileName);
         }
 
         [Fact]
