@@ -131,14 +131,14 @@ namespace ESPRITSpaceClaimPlugIn
 
                 if (Settings.Default.EnableImportReferenceFileButton)
                 {
-                    ToolBarControl importButton = (ToolBarControl)this.spaceclaimToolBar.AddButton(
+                    ToolBarControl importReferenceFileButton = (ToolBarControl)this.spaceclaimToolBar.AddButton(
                         EspritConstants.swDockWindows.swDockWindowsConstants_LargeIcons | EspritConstants.swDockWindows.swDockWindowsConstants_FullText,
                         importReferenceFileCommandID,
                         Resources.ImportReferenceFile,
                         Resources.ImportReferenceFile,
                         Resources.ImportReferenceFileTip,
                         Resources.ImportReferenceFile);
-                    importButton.Style = EspritConstants.swControlDisplayStyle.swControlDisplayStyle_TextAndIcon | EspritConstants.swControlDisplayStyle.swControlDisplayStyle_Wrapped;
+                    importReferenceFileButton.Style = EspritConstants.swControlDisplayStyle.swControlDisplayStyle_TextAndIcon | EspritConstants.swControlDisplayStyle.swControlDisplayStyle_Wrapped;
                 }
 
                 // Runs only when the toolbar was found. Its result is ignored here and the version
@@ -285,7 +285,7 @@ namespace ESPRITSpaceClaimPlugIn
             // Disposing the gatekeeper clears Busy even when an early return or exception leaves
             // this block. For Export the work goes to a pool thread, which holds its own
             // gatekeeper.
-            using (AddInGateKeeper gateKee = new AddInGateKeeper())
+            using (AddInGateKeeper gateKeeper = new AddInGateKeeper())
             {
                 if (!this.plugInHelper.CheckSpaceClaimApiVersion())
                 {

@@ -15,10 +15,10 @@ namespace ESPRITSpaceClaimPlugIn
         public MessageWrapper(OutputWindow outputWindow, string message)
         {
             this.outputWindow = outputWindow;
-            DisplayMessge(message);
+            DisplayMessage(message);
         }
 
-        public void DisplayMessge(string message)
+        public void DisplayMessage(string message)
         {
             // A newline is appended so that each message sits on its own output line.
             this.outputWindow.Text(message + "\n");
