@@ -292,17 +292,16 @@ namespace ESPRITSpaceClaimPlugIn
                     return;
                 }
 
-                // The UserId values match importCommandID, exportCommandID and
-                // importReferenceFileCommandID given to AddButton. Any other value does nothing.
-                if (UserId == 1)
+                // UserId is the command id given to AddButton. Any other value does nothing.
+                if (UserId == importCommandID)
                 {
                     this.Import();
                 }
-                else if (UserId == 2)
+                else if (UserId == exportCommandID)
                 {
                     this.Export();
                 }
-                else if (UserId == 3)
+                else if (UserId == importReferenceFileCommandID)
                 {
                     this.ImportReferenceFile();
                 }
